@@ -168,16 +168,10 @@ namespace UnityEngine {
         internal static bool Overlap(Collider2D a, Collider2D b) => (a.center - b.center).magnitude < a.circleRadius + b.circleRadius;
 
         /// <summary>
-        /// Moves the bodies, then sends Enter for pairs that began to overlap and, for trigger
-        /// pairs, Exit for those that stopped. A pair needs a body on at least one side.
+        /// Sends Enter for pairs that began to overlap and, for trigger pairs, Exit for those that
+        /// stopped, then moves the bodies. A pair needs a body on at least one side.
         /// </summary>
         internal static void Step() {
-            foreach (Rigidbody2D body in Engine.objects.Where(go => go.activeInHierarchy).SelectMany(go => go.components.OfType<Rigidbody2D>())) {
-                body.velocity += body.force * Time.fixedDeltaTime;
-                body.force = Vector2.zero;
-                body.transform.position += (Vector3)(body.velocity * Time.fixedDeltaTime);
-                body.transform.Rotate(0f, 0f, body.angularVelocity * Time.fixedDeltaTime);
-            }
             List<Collider2D> colliders = Colliders();
             var now = new Dictionary<(Collider2D, Collider2D), bool>();
             for (int i = 0; i < colliders.Count; i++) {
@@ -198,6 +192,12 @@ namespace UnityEngine {
                 Engine.Send(b.gameObject, "OnTriggerExit2D", a);
             }
             contacts = now;
+            foreach (Rigidbody2D body in Engine.objects.Where(go => go.activeInHierarchy).SelectMany(go => go.components.OfType<Rigidbody2D>())) {
+                body.velocity += body.force * Time.fixedDeltaTime;
+                body.force = Vector2.zero;
+                body.transform.position += (Vector3)(body.velocity * Time.fixedDeltaTime);
+                body.transform.Rotate(0f, 0f, body.angularVelocity * Time.fixedDeltaTime);
+            }
         }
 
         static void Enter(Collider2D a, Collider2D b, bool trigger) {
