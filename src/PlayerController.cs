@@ -433,9 +433,9 @@ public class PlayerController : MonoBehaviour, IDamageable
         // or more always hits.
         float prob = damage / (float) certainDamage;
         if (Random.value < prob) {
-            // The int overload of Random.Range excludes its max, so only the flags from Forward to
-            // Shot can be picked. A part that is already gone is left unchanged.
-            Controls randomPart = (Controls) (1 << Random.Range(0, 5));
+            // The int overload of Random.Range excludes its max, so any of the six flags from
+            // Forward to Bomb can be picked. A part that is already gone is left unchanged.
+            Controls randomPart = (Controls) (1 << Random.Range(0, 6));
             DamagePart(randomPart);
             // Losing the last part restarts the level.
             if (availableControls == 0) {
