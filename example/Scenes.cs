@@ -133,9 +133,10 @@ public static class Scenes
         Add<CircleCollider2D>(wormhole, ("isTrigger", true));
         Add<Wormhole>(wormhole, ("wormholeExit", exit), ("launchPlayerWithForce", true));
 
+        // The last level's hazard is a deadly trigger.
         GameObject hazard = Make("DamagePlayer", 0, -5);
-        Add<CircleCollider2D>(hazard);
-        Add<DamagePlayer>(hazard, ("damage", 5));
+        Add<CircleCollider2D>(hazard, ("isTrigger", level == LastLevel));
+        Add<DamagePlayer>(hazard, ("damage", level == LastLevel ? 100 : 5), ("withTrigger", level == LastLevel));
     }
 
     static GameObject Make(string name, float x, float y, GameObject parent = null, string tag = "Untagged") {

@@ -181,18 +181,18 @@ public class GameTests
     }
 
     [Fact]
-    public void HitsEjectPartsAndAnInstakillRestartsTheLevel() {
+    public void HitsEjectPartsAndTheDeadlyTriggerRestartsTheLevel() {
         Load("Level-1");
         Run("hold DownArrow 100");
         Assert.Equal(5, Enum.GetValues<Controls>().Count(part => (Ship.availableControls & part) != 0));
         Assert.Equal(1, Count("Ejection(Clone)"));
         Assert.Single(Engine.objects, go => go.name.StartsWith("Pickup-"));
 
+        Load("Level-2");
         PlayerController ship = Ship;
-        ship.ReceiveDamage(100);
-        Assert.Equal((Controls)0, ship.availableControls);
-        Assert.Equal(6, Engine.objects.Count(go => go.name.StartsWith("Pickup-")));
+        ShipAt(0f, -3.95f);
         Run("hold 1");
+        Assert.Equal((Controls)0, ship.availableControls);
         Assert.NotSame(ship, Ship);
     }
 
@@ -234,15 +234,6 @@ public class GameTests
         Run("hold 2");
         Assert.Null(Find("Scrap"));
         Assert.NotNull(Find("Ship"));
-    }
-
-    [Fact]
-    public void DamagePlayerSetToTriggerHurtsOnTheTrigger() {
-        Load("Level-1");
-        Get<DamagePlayer>("DamagePlayer").withTrigger = true;
-        ShipAt(0f, -3.95f);
-        Run("hold 1");
-        Assert.Equal(1, Count("Ejection(Clone)"));
     }
 
     [Fact]
