@@ -35,12 +35,12 @@ public class UIAvailableControls : MonoBehaviour
     {
         if (playerController != null)
         {
-            PlayerController.Controls pc = playerController.availableControls;
+            PlayerController.Controls availableControls = playerController.availableControls;
 
             foreach (UIControl uiControl in UIControls)
             {
                 // Controls is tested as bit flags: any shared bit counts as available.
-                if ((pc & uiControl.controle) != 0)
+                if ((availableControls & uiControl.controle) != 0)
                 {
                     // Each listed UIControl needs an Image component on its own object.
                     uiControl.gameObject.GetComponent<Image>().color = availableColor;
