@@ -66,8 +66,7 @@ public class LevelManager : MonoBehaviour
         currentTime = Time.time - startTime;
         // Shows one decimal, with a locale comma turned into a dot. For example, 12.34 shows as
         // 12.3.
-        string minutes = currentTime.ToString("0.0").Replace(',', '.');
-        timer.text = minutes;
+        timer.text = currentTime.ToString("0.0").Replace(',', '.');
         if (Input.GetKey(KeyCode.Escape)) {
             LoadMenu();
         }
