@@ -29,8 +29,8 @@ public class EjectedPart : MonoBehaviour
             // Once collectable, the part and its direct children are set to the Default layer
             // every frame.
             gameObject.layer = LayerMask.NameToLayer("Default");
-            for (int i = transform.childCount, j = 0; j < i; j++) {
-                transform.GetChild(j).gameObject.layer = LayerMask.NameToLayer("Default");
+            for (int childCount = transform.childCount, i = 0; i < childCount; i++) {
+                transform.GetChild(i).gameObject.layer = LayerMask.NameToLayer("Default");
             }
         }
     }
